@@ -78,7 +78,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
     {
       foreach (var rfsgSession in ActiveSessions)
       {
-        if (rfsgSession.CheckGenerationStatus() != RfsgGenerationStatus.Running)
+        if (rfsgSession.CheckGenerationStatus() != RfsgGenerationStatus.InProgress)
         {
           rfsgSession.Initiate();
         }

@@ -2,6 +2,7 @@ using NationalInstruments.InstrumentFramework.Resources;
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
 {
@@ -58,6 +59,20 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         public static IEnumerable<int> DriverErrorCodesToBeSuppressed => DriverErrorCodesToBeSuppressedAndRequiresMonitorModeChange;
 
         public static IEnumerable<int> DriverErrorCodesRequiringMonitorModeChange => DriverErrorCodesToBeSuppressedAndRequiresMonitorModeChange;
+
+        /// <summary>
+        /// The learn-more text shown in place of the driver's message for errors raised because
+        /// another program holds the device.
+        /// </summary>
+        public const string DeviceInUseByAnotherProgramLearnMoreText =
+            "<p>Another program is using this device. Close that program's session, or monitor or take control of it from the debug controls.</p>";
+
+        /// <summary>
+        /// Gets the driver error codes whose message is replaced by learn-more text: the codes
+        /// that also require a monitor mode change.
+        /// </summary>
+        public static IReadOnlyDictionary<int, string> DriverErrorCodesToBeOverridden { get; } =
+            DriverErrorCodesRequiringMonitorModeChange.ToDictionary(errorCode => errorCode, _ => DeviceInUseByAnotherProgramLearnMoreText);
 
         /// <summary>
         /// Sets give constant-time membership checks when classifying a device by product id.

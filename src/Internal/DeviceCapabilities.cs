@@ -6,12 +6,10 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
     using System.Text.RegularExpressions;
 
     using NationalInstruments.InstrumentFramework.MICapabilities.Common.Internal;
-    using NationalInstruments.InstrumentFramework.NIRfsg.Internal.StaticCapabilities;
     using NationalInstruments.InstrumentFramework.RF;
     using NationalInstruments.InstrumentFramework.RF.Calibration;
     using NationalInstruments.InstrumentFramework.RF.Deembedding;
     using NationalInstruments.InstrumentFramework.RFSigGen;
-    using NationalInstruments.StaticCapabilities.Internal;
     using NationalInstruments.SystemApi;
     using NationalInstruments.SystemApi.Hardware;
 
@@ -154,7 +152,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         {
             // Capabilities are first looked up without linked hardware so that ExpertName is
             // available for the property bag below.
-            this._staticCapabilities = StaticCapabilitiesFactory.GetCapabilities(this.ProductIdentifier, staticInformation: null);
+            this._staticCapabilities = StaticCapabilitiesFactory.GetCapabilities(this.ProductIdentifier, associatedModelNames: null);
             PropertyBagManager bag = new PropertyBagManager(this.DeviceName, this.ExpertName);
 
             List<string> linkedModelNames = this.GetLinkedModelNames(bag);
@@ -215,8 +213,8 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         {
             var result = new Dictionary<string, List<string>>();
             foreach (var item in manager.GetAllItems(
-                static bag => bag.GetProperty(AttributeTag.DriverProgName0) == MMWaveExpert
-                || bag.GetProperty(AttributeTag.DriverProgName0) == VSTExpert))
+                static bag => (string)bag.GetProperty(AttributeTag.DriverProgName0) == MMWaveExpert
+                || (string)bag.GetProperty(AttributeTag.DriverProgName0) == VSTExpert))
             {
                 if (item.ContainsProperty(AttributeTag.ConnectsToLinkName))
                 {

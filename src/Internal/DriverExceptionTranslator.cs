@@ -29,7 +29,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
             if (errorCode >= 0)
             {
                 // This implies that the error code is a warning, which the RFSigGen driver does not report.
-                Debug.Fail("errorCode: " + errorCode.ToString() + " has been extracted from an exception for RFSigGen driver. There are no warnings for RFSigGen driver." +
+                System.Diagnostics.Debug.Fail("errorCode: " + errorCode.ToString() + " has been extracted from an exception for RFSigGen driver. There are no warnings for RFSigGen driver." +
                     "Please triage this issue. If nothing can be done about it, please add it in CanDriverTranslate to prevent this code path from being executed.");
                 // Returning true with errorInformation still null marks a non-negative code as
                 // handled without producing error details.

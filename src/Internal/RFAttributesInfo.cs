@@ -146,9 +146,9 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
 		/// </summary>
 		private static readonly IDriverValueConverter<GenerationMode, int> _generationModeToIntConverter = DriverValueConverterFactory.Create<GenerationMode, int>(new Dictionary<GenerationMode, int>
 		{
-			{ SignalGeneration, 1000 },
+			{ CW, 1000 },
 			{ ArbWaveform, 1001 },
-			{ ScriptMode, 1002 }
+			{ Script, 1002 }
 		});
 
 		/// <summary>
@@ -183,12 +183,12 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
 		});
 
 		/// <summary>
-		/// Average maps to 7000 and PeakEnvelope to 7001.
+		/// Average maps to 7000 and Peak to 7001.
 		/// </summary>
 		private static readonly IDriverValueConverter<PowerLevelType, int> _powerLevelTypeToIntConverter = DriverValueConverterFactory.Create<PowerLevelType, int>(new Dictionary<PowerLevelType, int>
 		{
 			{ Average, 7000 },
-			{ PeakEnvelope, 7001 }
+			{ Peak, 7001 }
 		});
 
 		/// <summary>
@@ -237,7 +237,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
 		/// </summary>
 		private static readonly IDriverValueConverter<PulseModulationMode, int> _pulseModulationModeToIntConverter = DriverValueConverterFactory.Create<PulseModulationMode, int>(new Dictionary<PulseModulationMode, int>
 		{
-			{ Standard, 20001 },
+			{ PulseModulationMode.Standard, 20001 },
 			{ ListMode, 20002 },
 			{ Free, 20003 }
 		});

@@ -10,6 +10,11 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
     internal static class RfsgNativeMethods
     {
         /// <summary>
+        /// The runtime library the export names as this driver's provider.
+        /// </summary>
+        public const string DriverRuntimeName = Constants.NativeRfsgDriverDll;
+
+        /// <summary>
         /// This uses the usual size-query pattern: the buffer size is passed in, and the needed
         /// size comes back in bufferSizeNeeded. The resource name is marshalled as ANSI, and
         /// best-fit mapping is off.
