@@ -58,16 +58,21 @@ namespace Tests
             return operations;
         }
 
+        public void AddSession(IDriverOperations operations, string deviceName, SessionType sessionType)
+        {
+            AddDevice(deviceName);
+            operations.CreateSessionForSource(Source(deviceName), sessionType);
+        }
+
         public static SourceIdentificationInformation Source(string deviceName, ulong productId = 31121) => new SourceIdentificationInformation(deviceName, productId);
 
         /// <summary>
         /// The driver session the operations use for the source.
         /// </summary>
-        public static RfsgSession SessionOf(IDriverOperations operations, string source)
-        {
-            var manager = (ActiveSessionManager)typeof(DriverOperations).GetField("_activeSessionManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(operations);
-            return manager.GetSessionForSource(source);
-        }
+        public static RfsgSession SessionOf(IDriverOperations operations, string source) => ManagerOf(operations).GetSessionForSource(source);
+
+        public static ActiveSessionManager ManagerOf(IDriverOperations operations) =>
+            (ActiveSessionManager)typeof(DriverOperations).GetField("_activeSessionManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(operations);
 
         public string CreateFile(string extension)
         {

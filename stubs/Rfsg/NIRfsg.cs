@@ -20,6 +20,7 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
         public const int InvalidSession = -1074118402;
         public const int NoSessionToDebug = -1074118403;
         public const int PrivilegeNotGranted = -1074118404;
+        public const int GenerationInProgress = -1074118405;
 
         public RfsgException(int code, string message) : base($"Error {code}: {message}")
         {
@@ -60,6 +61,7 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
         {
             ResourceName = resourceName;
             var setup = ParseOptionString(optionString, out var isSimulated);
+            DriverSetup = setup;
             IsDebugSession = setup.ContainsKey("DebugSession");
             if (setup.TryGetValue("Bitfile", out var bitfile) && !File.Exists(bitfile))
             {
@@ -89,6 +91,11 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
 
         public bool IsDebugSession { get; }
 
+        /// <summary>
+        /// The DriverSetup entries of the option string the session was opened with.
+        /// </summary>
+        internal IReadOnlyDictionary<string, string> DriverSetup { get; }
+
         public RfsgRF RF { get; }
 
         public RfsgUtility Utility { get; }
@@ -117,6 +124,10 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
 
         public void Initiate()
         {
+            if (CheckGenerationStatus() == RfsgGenerationStatus.InProgress)
+            {
+                throw new RfsgException(RfsgException.GenerationInProgress, "Generation is already in progress.");
+            }
             Utility.Commit();
             _generationStatus = RfsgGenerationStatus.InProgress;
         }
