@@ -1,7 +1,8 @@
 // Stand-in for the RFSG .NET driver session (NationalInstruments.ModularInstruments.NIRfsg.NIRfsg).
 // A plain stand-in for a device: no signal is computed. It keeps one attribute store per session,
 // keyed by context and attribute id, with the desired value, who set it and the value committed
-// last; generation status, waveforms, de-embedding tables and configurations live beside it.
+// last, shared with the debug sessions that watch it; generation status, waveforms, de-embedding
+// tables and configurations live beside it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -47,9 +48,11 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
         // The exported-terminal attributes, which a reset that omits routes keeps.
         private static readonly HashSet<int> _routeAttributeIds = new HashSet<int> { 1150003, 1150053, 1150064, 1150309 };
 
-        private readonly Dictionary<(string Context, int Id), AttributeEntry> _attributes = new Dictionary<(string, int), AttributeEntry>();
+        // The sessions this process holds open on a resource, whose device a debug session watches.
+        private static readonly List<NIRfsg> _openSessions = new List<NIRfsg>();
+
+        private readonly DeviceState _device;
         private readonly string _registryToken;
-        private RfsgGenerationStatus _generationStatus = RfsgGenerationStatus.Idle;
         private bool _closed;
 
         /// <summary>
@@ -71,10 +74,15 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
             {
                 throw new RfsgException(RfsgException.NoSessionToDebug, $"No session is open on {resourceName} to debug.");
             }
-            if (!isSimulated && !IsDebugSession)
+            lock (_openSessions)
             {
-                setup.TryGetValue("SessionClientName", out var clientName);
-                _registryToken = OpenSessionsRegistry.Add(resourceName, clientName ?? string.Empty);
+                _device = IsDebugSession ? _openSessions.FirstOrDefault(session => session.ResourceName == resourceName)?._device ?? new DeviceState() : new DeviceState();
+                if (!isSimulated && !IsDebugSession)
+                {
+                    setup.TryGetValue("SessionClientName", out var clientName);
+                    _registryToken = OpenSessionsRegistry.Add(resourceName, clientName ?? string.Empty);
+                    _openSessions.Add(this);
+                }
             }
             RF = new RfsgRF(this);
             Utility = new RfsgUtility(this);
@@ -119,7 +127,7 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
         public RfsgGenerationStatus CheckGenerationStatus()
         {
             CheckOpen();
-            return _generationStatus;
+            return _device.GenerationStatus;
         }
 
         public void Initiate()
@@ -129,13 +137,13 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
                 throw new RfsgException(RfsgException.GenerationInProgress, "Generation is already in progress.");
             }
             Utility.Commit();
-            _generationStatus = RfsgGenerationStatus.InProgress;
+            _device.GenerationStatus = RfsgGenerationStatus.InProgress;
         }
 
         public void Abort()
         {
-            CheckOpen();
-            _generationStatus = RfsgGenerationStatus.Idle;
+            CheckCanChangeDevice();
+            _device.GenerationStatus = RfsgGenerationStatus.Idle;
         }
 
         public void Close()
@@ -146,6 +154,10 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
                 if (_registryToken != null)
                 {
                     OpenSessionsRegistry.Remove(_registryToken);
+                    lock (_openSessions)
+                    {
+                        _openSessions.Remove(this);
+                    }
                 }
             }
         }
@@ -160,10 +172,22 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
             }
         }
 
+        /// <summary>
+        /// A debug session changes the device only with the privilege to debug with driver changes.
+        /// </summary>
+        internal void CheckCanChangeDevice()
+        {
+            CheckOpen();
+            if (IsDebugSession && DriverDebug.PrivilegeLevel != PrivilegeLevel.DebugWithDriverChanges)
+            {
+                throw new RfsgException(RfsgException.PrivilegeNotGranted, "The debug session may not change the device.");
+            }
+        }
+
         internal T GetDesired<T>(string context, int id, T defaultValue = default)
         {
             CheckOpen();
-            return _attributes.TryGetValue((context, id), out var entry) ? Convert<T>(entry.Desired) : defaultValue;
+            return _device.Attributes.TryGetValue((context, id), out var entry) ? Convert<T>(entry.Desired) : defaultValue;
         }
 
         /// <summary>
@@ -172,7 +196,7 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
         internal T GetResolved<T>(string context, int id, T defaultValue = default)
         {
             CheckOpen();
-            if (!_attributes.TryGetValue((context, id), out var entry))
+            if (!_device.Attributes.TryGetValue((context, id), out var entry))
             {
                 return defaultValue;
             }
@@ -181,10 +205,10 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
 
         internal void Set(string context, int id, object value, RfsgAttributeAuthor author = RfsgAttributeAuthor.User)
         {
-            CheckOpen();
-            if (!_attributes.TryGetValue((context, id), out var entry))
+            CheckCanChangeDevice();
+            if (!_device.Attributes.TryGetValue((context, id), out var entry))
             {
-                _attributes[(context, id)] = entry = new AttributeEntry();
+                _device.Attributes[(context, id)] = entry = new AttributeEntry();
             }
             entry.Desired = value;
             entry.Author = author;
@@ -193,19 +217,19 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
         internal RfsgAttributeAuthor GetAuthor(string context, int id)
         {
             CheckOpen();
-            return _attributes.TryGetValue((context, id), out var entry) ? entry.Author : RfsgAttributeAuthor.Default;
+            return _device.Attributes.TryGetValue((context, id), out var entry) ? entry.Author : RfsgAttributeAuthor.Default;
         }
 
         internal void ResetAttribute(string context, int id)
         {
-            CheckOpen();
-            _attributes.Remove((context, id));
+            CheckCanChangeDevice();
+            _device.Attributes.Remove((context, id));
         }
 
         internal void Commit()
         {
-            CheckOpen();
-            foreach (var entry in _attributes.Values)
+            CheckCanChangeDevice();
+            foreach (var entry in _device.Attributes.Values)
             {
                 entry.Committed = entry.Desired;
                 entry.IsCommitted = true;
@@ -214,13 +238,13 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
 
         internal void Reset(RfsgResetStepsToOmit stepsToOmit)
         {
-            CheckOpen();
+            CheckCanChangeDevice();
             var keep = stepsToOmit.HasFlag(RfsgResetStepsToOmit.Routes) ? _routeAttributeIds : new HashSet<int>();
-            foreach (var key in _attributes.Keys.Where(key => !keep.Contains(key.Id)).ToList())
+            foreach (var key in _device.Attributes.Keys.Where(key => !keep.Contains(key.Id)).ToList())
             {
-                _attributes.Remove(key);
+                _device.Attributes.Remove(key);
             }
-            _generationStatus = RfsgGenerationStatus.Idle;
+            _device.GenerationStatus = RfsgGenerationStatus.Idle;
         }
 
         /// <summary>
@@ -230,7 +254,7 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
         internal string ExportConfiguration()
         {
             CheckOpen();
-            var attributes = _attributes.Where(pair => pair.Value.Author == RfsgAttributeAuthor.User)
+            var attributes = _device.Attributes.Where(pair => pair.Value.Author == RfsgAttributeAuthor.User)
                 .Select(pair => new JObject { ["context"] = pair.Key.Context, ["id"] = pair.Key.Id, ["value"] = JToken.FromObject(pair.Value.Desired) });
             var waveforms = Arb.WaveformList.Select(waveform => new JObject { ["name"] = waveform.Name, ["filePath"] = waveform.FilePath });
             return new JObject
@@ -278,6 +302,16 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
                 }
             }
             return setup;
+        }
+
+        /// <summary>
+        /// The device's state: a debug session opened in the process that holds the device's
+        /// session shares it.
+        /// </summary>
+        private sealed class DeviceState
+        {
+            public readonly Dictionary<(string Context, int Id), AttributeEntry> Attributes = new Dictionary<(string, int), AttributeEntry>();
+            public RfsgGenerationStatus GenerationStatus = RfsgGenerationStatus.Idle;
         }
 
         private sealed class AttributeEntry

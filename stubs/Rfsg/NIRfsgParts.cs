@@ -364,12 +364,12 @@ namespace NationalInstruments.ModularInstruments.NIRfsg
 namespace NationalInstruments.ModularInstruments.NIRfsg.Restricted
 {
     /// <summary>
-    /// Debug sessions are granted privileges: control grants debugging with driver changes.
+    /// Debug sessions are granted privileges: control grants debugging with driver changes, which
+    /// a debug session needs to change the device.
     /// </summary>
     public sealed class RfsgDriverDebug
     {
         private readonly NIRfsg _session;
-        private PrivilegeLevel _privilegeLevel = PrivilegeLevel.DebugOnly;
 
         internal RfsgDriverDebug(NIRfsg session)
         {
@@ -383,13 +383,15 @@ namespace NationalInstruments.ModularInstruments.NIRfsg.Restricted
             {
                 throw new RfsgException(RfsgException.PrivilegeNotGranted, "Only debug sessions are granted privileges.");
             }
-            _privilegeLevel = privilegeLevel == PrivilegeLevel.Control ? PrivilegeLevel.DebugWithDriverChanges : privilegeLevel;
+            PrivilegeLevel = privilegeLevel == PrivilegeLevel.Control ? PrivilegeLevel.DebugWithDriverChanges : privilegeLevel;
         }
+
+        internal PrivilegeLevel PrivilegeLevel { get; private set; } = PrivilegeLevel.DebugOnly;
 
         public void GetPrivilegeLevel(out PrivilegeLevel privilegeLevel)
         {
             _session.CheckOpen();
-            privilegeLevel = _privilegeLevel;
+            privilegeLevel = PrivilegeLevel;
         }
 
         public void GetAttributeAuthor(string channelName, int attributeId, out RfsgAttributeAuthor author) => author = _session.GetAuthor(channelName, attributeId);
