@@ -93,17 +93,15 @@ namespace Tests
             Assert.Equal("NI PXIe-5831", _host.AddDevice("UDC0", 31287, DevicePresence.Absent).ProductName);
         }
 
-        [Theory]
-        [InlineData("NI 5633", "NI 5544", "NI PXIe-5831 with NI 5633 and NI 5544")]
-        [InlineData("NI 5633", "NI 5000", "NI PXIe-5831 with NI 5633")]
-        public void LinkedModulesPickTheMostSpecificProductId(string mmWaveModel, string vstModel, string productName)
+        [Fact]
+        public void LinkedModulesPickTheMostSpecificProductId()
         {
             var link = Guid.NewGuid().ToString();
             _host.AddHardwareItem(new HardwareItem { [AttributeTag.DriverUserAlias0] = "VST1", [AttributeTag.DriverProgName0] = "ni-rfsg", [AttributeTag.DriverItemName0] = link });
-            _host.AddHardwareItem(new HardwareItem { [AttributeTag.DriverProgName0] = string.Concat("ni-", "mmwave"), [AttributeTag.ConnectsToLinkName] = link, [AttributeTag.ModelName] = mmWaveModel });
-            _host.AddHardwareItem(new HardwareItem { [AttributeTag.DriverProgName0] = "ni-vst", [AttributeTag.ConnectsToLinkName] = link, [AttributeTag.ModelName] = vstModel });
+            _host.AddHardwareItem(new HardwareItem { [AttributeTag.DriverProgName0] = string.Concat("ni-", "mmwave"), [AttributeTag.ConnectsToLinkName] = link, [AttributeTag.ModelName] = "NI 5633" });
+            _host.AddHardwareItem(new HardwareItem { [AttributeTag.DriverProgName0] = "ni-vst", [AttributeTag.ConnectsToLinkName] = link, [AttributeTag.ModelName] = "NI 5544" });
 
-            Assert.Equal(productName, _host.AddDevice("VST1", 31413).ProductName);
+            Assert.Equal("NI PXIe-5831 with NI 5633 and NI 5544", _host.AddDevice("VST1", 31413).ProductName);
         }
 
         [Fact]

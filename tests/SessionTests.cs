@@ -102,13 +102,15 @@ namespace Tests
             operations.SetStringAttribute(Channel("Dev1"), StartTriggerExportOutputTerminalId, string.Empty, "PFI0");
             operations.SetDoubleAttribute(Channel("Dev1"), FrequencyId, string.Empty, 2e9);
             operations.SetIntegerAttribute(Channel("Dev1"), PowerLevelTypeId, string.Empty, 7000);
+            operations.SetBooleanAttribute(Channel("Dev1"), OutputEnabledId, string.Empty, true);
 
             operations.Reset();
 
             operations.GetDesiredStringAttribute(Channel("Dev1"), StartTriggerExportOutputTerminalId, string.Empty, out var terminal);
             operations.GetDesiredDoubleAttribute(Channel("Dev1"), FrequencyId, string.Empty, out var frequency);
             operations.GetDesiredIntegerAttribute(Channel("Dev1"), PowerLevelTypeId, string.Empty, out var powerLevelType);
-            Assert.Equal(("PFI0", 0.0, PeakPower), (terminal, frequency, powerLevelType));
+            operations.GetDesiredBooleanAttribute(Channel("Dev1"), OutputEnabledId, string.Empty, out var outputEnabled);
+            Assert.Equal(("PFI0", 0.0, PeakPower, false), (terminal, frequency, powerLevelType, outputEnabled));
         }
 
         [Fact]
