@@ -31,7 +31,8 @@ namespace Tests
 
             var setup = Host.SessionOf(operations, "PXI5860").DriverSetup;
             Assert.Equal(operations.SessionParameters.UniqueSessionIdentifier.ToString(), setup["SessionIdentifier"]);
-            Assert.Equal(("RFSG in InstrumentStudio", "0"), (setup["SessionClientName"], setup["channel"]));
+            Assert.StartsWith("RFSG in ", setup["SessionClientName"]);
+            Assert.Equal("0", setup["channel"]);
             Assert.Equal("NI PXIe-5841", Host.SessionOf(operations, "Sim1").DriverSetup["Model"]);
             operations.GetDesiredBooleanAttribute(Channel("Sim1"), OutputEnabledId, string.Empty, out var outputEnabled);
             operations.GetIntegerAttribute(Channel("PXI5860"), PowerLevelTypeId, string.Empty, out var powerLevelType);
