@@ -17,7 +17,7 @@ namespace Tests
 {
     public sealed class CapabilitiesTests : IDisposable
     {
-        private const string SwitchTag = "302157824";
+        private const int AssociatedSwitchTag = 302157824;
         private readonly Host _host = new Host();
 
         public void Dispose() => _host.Dispose();
@@ -107,7 +107,7 @@ namespace Tests
         [Fact]
         public void AnAssociatedSwitchCountsAsALinkedModule()
         {
-            _host.AddHardwareItem(new HardwareItem { [AttributeTag.DriverUserAlias0] = "VST2", [AttributeTag.DriverProgName0] = "ni-rfsg", [(AttributeTag)int.Parse(SwitchTag)] = "NI 5585" });
+            _host.AddHardwareItem(new HardwareItem { [AttributeTag.DriverUserAlias0] = "VST2", [AttributeTag.DriverProgName0] = "ni-rfsg", [(AttributeTag)AssociatedSwitchTag] = "NI 5585" });
 
             var capabilities = _host.AddDevice("VST2", 31413);
 

@@ -207,7 +207,7 @@ namespace Tests
             var operations = _host.OpenSession("Dev1");
             _host.AddSession(operations, "Dev2", SessionType.Simulated);
             operations.SetDoubleAttribute(Channel("Dev1"), FrequencyId, string.Empty, 4e9);
-            var folder = Path.GetDirectoryName(_host.CreateFile(".txt"));
+            var folder = Path.GetTempPath();
             var prefix = Guid.NewGuid().ToString("N");
 
             operations.ExportConfigurationFile(folder, prefix);
