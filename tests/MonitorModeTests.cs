@@ -75,6 +75,23 @@ namespace Tests
         }
 
         [Fact]
+        public void InControlModeALaterSourceThatLostThePrivilegeChangesTheDeviceState()
+        {
+            var secondDevice = _device + "B";
+            _host.AddDevice(secondDevice);
+            using (new NIRfsg(secondDevice, false, false, "DriverSetup=SessionClientName:Other program"))
+            {
+                var sources = new[] { _device, secondDevice };
+                _operations.ConfigureMonitorMode(MonitorMode.MonitorMode, sources);
+                _operations.ConfigureMonitorMode(MonitorMode.ControlMode, sources);
+                Assert.False(_operations.DeviceStateChanged());
+
+                Host.SessionOf(_operations, secondDevice).DriverDebug.RequestPrivilege(PrivilegeLevel.DebugOnly);
+                Assert.True(_operations.DeviceStateChanged());
+            }
+        }
+
+        [Fact]
         public void WhenTheOtherProgramClosesItsSessionTheDeviceStateChangesOnce()
         {
             EnterMode(MonitorMode.MonitorMode);

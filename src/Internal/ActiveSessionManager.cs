@@ -254,12 +254,15 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         }
 
         // In control mode a debug session must hold driver-change privilege, otherwise the state
-        // counts as changed. Only the first such source is checked.
+        // counts as changed.
         if (sessionExistsInHardware && isControlMode)
         {
           SessionCollection[sourceName].DriverDebug
             .GetPrivilegeLevel(out var currentPrivilegeLevel);
-          return currentPrivilegeLevel != PrivilegeLevel.DebugWithDriverChanges;
+          if (currentPrivilegeLevel != PrivilegeLevel.DebugWithDriverChanges)
+          {
+            return true;
+          }
         }
       }
 
