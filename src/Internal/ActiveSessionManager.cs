@@ -219,14 +219,14 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
       {
         return false;
       }
-      // Once the source stops being monitorable, the stale entry is removed without disposing it.
+      // Once the source stops being monitorable, the stale session is disposed and removed.
       var sourceStillInDebugMode = _driverUtility.IsSessionMonitorable(sourceName, null);
       if (sourceStillInDebugMode)
       {
         return true;
       }
 
-      SessionCollection.RemoveSession(sourceName, SessionType.Hardware);
+      CloseAndRemoveSession(sourceName, SessionType.Hardware);
       if (SessionCollection.GetDictionaryForSessionType(SessionType.Hardware).Count == 0)
       {
         _notifyAllSessionsClosedFlag = true;
@@ -512,7 +512,16 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
       var session = InitializeSession(deviceName, optionString);
       // Defaults are applied before the import, so imported settings replace them.
       ConfigureAttributesThatOverrideDriverDefault(session);
-      ImportConfigurationForSession(session, source, importConfiguration);
+      try
+      {
+        ImportConfigurationForSession(session, source, importConfiguration);
+      }
+      catch
+      {
+        // The new session is released before the failure goes on, so no handle is left open.
+        DisposeSession(session);
+        throw;
+      }
       SessionCollection.AddSession(source, SessionType.Hardware, session);
     }
 
@@ -567,7 +576,15 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
       var deviceName = sourceIdInfo.Source.GetDeviceNameFromChannelSource() + Guid.NewGuid();
       var session = InitializeSession(deviceName, optionString);
       ConfigureAttributesThatOverrideDriverDefault(session);
-      ImportConfigurationForSession(session, sourceIdInfo.Source, importConfiguration);
+      try
+      {
+        ImportConfigurationForSession(session, sourceIdInfo.Source, importConfiguration);
+      }
+      catch
+      {
+        DisposeSession(session);
+        throw;
+      }
       SessionCollection.AddSession(sourceIdInfo.Source, SessionType.Simulated, session);
     }
 
@@ -575,18 +592,24 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
     {
       if (_driverUtility.IsSessionMonitorable(sourceName))
       {
+        ModularInstruments.NIRfsg.NIRfsg session = null;
         try
         {
           var deviceName = sourceName.GetDeviceNameFromChannelSource();
           var optionString = DriverSessionOptionStringCreationUtility.GetOptionStringForDebugSession();
           optionString += SessionClientName;
-          var session = InitializeSession(deviceName, optionString);
+          session = InitializeSession(deviceName, optionString);
           session.DriverDebug.RequestPrivilege(PrivilegeLevel.DebugOnly);
           SessionCollection.AddSession(sourceName, SessionType.Hardware, session);
         }
         catch (Exception e) when (ExceptionHelper.ShouldExceptionBeCaught(e))
         {
-          // No need to notify user on failure, instruments will be unavailable in UI.
+          // No need to notify user on failure, instruments will be unavailable in UI. A session
+          // opened before the failure is released.
+          if (session != null)
+          {
+            DisposeSession(session);
+          }
         }
       }
     }
