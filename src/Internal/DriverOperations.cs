@@ -179,7 +179,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
             foreach (var (source, session) in _activeSessionManager.SessionCollection.GetDictionaryForSessionType(SessionType.Hardware | SessionType.Simulated))
             {
                 var deviceName = source.GetDeviceNameFromChannelSource();
-                var filePath = GetExportConfigurationFilePath(path, filePrefix + deviceName, ".nirfsgconfig");
+                var filePath = GetExportConfigurationFilePath(path, filePrefix + deviceName, Constants.ConfigurationFileExtension);
                 session.Utility.SaveConfigurationsToFile(source, filePath);
             }
         }
@@ -470,7 +470,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
             // The context for a marker is the waveform context followed by "/marker0" to
             // "/marker3". A markerIndex outside 0 to 3 throws IndexOutOfRangeException here,
             // before any driver call is made.
-            var context = $"{GetContext(waveformName)}/{_markerNames[markerIndex]}";
+            var context = $"{GetContext(waveformName)}{ContextSpecifierSeparator}{_markerNames[markerIndex]}";
 
             var session = _activeSessionManager.GetSessionForSource(channelParameters.Source);
             // Locations are read only when the user set them for this marker. Otherwise an empty

@@ -19,7 +19,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         /// size comes back in bufferSizeNeeded. The resource name is marshalled as ANSI, and
         /// best-fit mapping is off.
         /// </summary>
-        [DllImport("niRFSG_64.dll", EntryPoint = "niRFSG_GetOpenSessionsInformation", CallingConvention = CallingConvention.Winapi, CharSet = CharSet.Ansi, BestFitMapping = false, ExactSpelling = true)]
+        [DllImport(Constants.NativeRfsgDriverDll, EntryPoint = "niRFSG_GetOpenSessionsInformation", CallingConvention = CallingConvention.Winapi, CharSet = CharSet.Ansi, BestFitMapping = false, ExactSpelling = true)]
         public static extern int GetOpenSessionsInformation(string resourceName, byte[] json, UInt64 bufferSize, out UInt64 bufferSizeNeeded);
     }
 }

@@ -6,11 +6,10 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal.ErrorInformati
     internal sealed class ExportRFSigGenErrorInformationProviderAttribute : ExportDriverSpecificErrorInformationProviderAttribute
     {
         /// <summary>
-        /// The driver name passed to the base must match the driver name used for this driver
-        /// elsewhere, "NI-RFSG".
+        /// The driver name passed to the base is the one the factory is exported under.
         /// </summary>
         public ExportRFSigGenErrorInformationProviderAttribute() :
-            base("NI-RFSG")
+            base(DriverFactory.UnlocalizedDriverName)
         {
         }
     }
