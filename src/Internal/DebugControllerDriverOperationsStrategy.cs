@@ -150,7 +150,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
             {
                 // Sources without a session are dropped, and the set removes duplicates when
                 // several sources share one session.
-                _sessions = activeSources.Select(source => (NIRfsg)activeSessionManager.GetSessionForSource(source)).Where(session => session != null).ToHashSet();
+                _sessions = activeSources.Select(source => activeSessionManager.GetSessionForSource(source)).Where(session => session != null).ToHashSet();
             }
 
             /// <summary>

@@ -199,8 +199,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
 
         private bool TryGetAssociatedSwitch(PropertyBagManager bag, out string associatedSwitch)
         {
-            int tag = 302157824;
-            associatedSwitch = bag.GetPropertyOrDefault((AttributeTag)tag, string.Empty);
+            associatedSwitch = bag.GetPropertyOrDefault((AttributeTag)302157824, string.Empty);
 
             return !string.IsNullOrEmpty(associatedSwitch);
         }

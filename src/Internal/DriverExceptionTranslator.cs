@@ -13,11 +13,9 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
     {
         protected override bool CanDriverTranslate(Exception e)
         {
-            string htmlLearnMoreText = string.Empty;
             int errorCode = e.GetErrorCodeFromException();
 
-            // Only the presence of the code matters here; the looked-up text is discarded.
-            return Constants.DriverErrorCodesToBeOverridden.TryGetValue(errorCode, out htmlLearnMoreText);
+            return Constants.DriverErrorCodesToBeOverridden.ContainsKey(errorCode);
         }
 
         protected override bool TryTranslateDriverException(Exception e, string title, out IErrorInformation errorInformation)
@@ -37,8 +35,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
             }
 
             string htmlReferenceDescription = string.Empty;
-            string htmlLearnMoreText = string.Empty;
-            if (Constants.DriverErrorCodesToBeOverridden.TryGetValue(errorCode, out htmlLearnMoreText))
+            if (Constants.DriverErrorCodesToBeOverridden.TryGetValue(errorCode, out string htmlLearnMoreText))
             {
                 // Pass along an empty string as the reference description. Otherwise, the driver exception's message will be inserted in the error code cell.
                 // This would not be desirable as it also displays the API name, parameters and the original error code.

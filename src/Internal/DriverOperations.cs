@@ -699,22 +699,21 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         public void GetAvailablePaths(string source, bool queryDesired, out string[] availablePaths)
         {
             availablePaths = new string[0];
-            string availablePath;
+            string availablePathsString;
             var channelParameter = new BaseChannelParameters(source: source);
             if (queryDesired)
             {
-                GetDesiredStringAttribute(channelParameter, AvailablePathsAttributeID, DefaultPort, out availablePath);
+                GetDesiredStringAttribute(channelParameter, AvailablePathsAttributeID, DefaultPort, out availablePathsString);
             }
             else
             {
-                GetStringAttribute(channelParameter, AvailablePathsAttributeID, DefaultPort, out availablePath);
+                GetStringAttribute(channelParameter, AvailablePathsAttributeID, DefaultPort, out availablePathsString);
             }
-            if (string.IsNullOrEmpty(availablePath))
+            if (string.IsNullOrEmpty(availablePathsString))
             {
                 return;
             }
-            var paths = availablePath.Split(',');
-            availablePaths = paths;
+            availablePaths = availablePathsString.Split(',');
         }
 
         /// <summary>
@@ -808,8 +807,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
             }
             // The raw integer is cast to the driver enum and then mapped back. A value with no
             // entry in the converter fails in ConvertValueFromDriver.
-            var deembeddingTypeValue = (RfsgDeembeddingType)deembeddingType;
-            return _deembeddingTypeValueConverter.ConvertValueFromDriver(deembeddingTypeValue);
+            return _deembeddingTypeValueConverter.ConvertValueFromDriver((RfsgDeembeddingType)deembeddingType);
         }
 
         public void SetDeembeddingType(string source, string port, DeembeddingType deembeddingType)
@@ -835,8 +833,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         /// </summary>
         public void CloseHardwareSessions()
         {
-            var hardwareSessions = _activeSessionManager.HardwareSessions;
-            foreach (var session in hardwareSessions)
+            foreach (var session in _activeSessionManager.HardwareSessions)
             {
                 session.Close();
             }
