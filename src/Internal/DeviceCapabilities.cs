@@ -289,7 +289,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         private bool IsBasebandAssociated()
         {
             // Enumerate the drivers to verify if any driver is associated with this baseband.
-            foreach (var item in SystemApi.Hardware.HardwareManager.LocalInstance.GetAllItems(
+            foreach (var item in HardwareManager.LocalInstance.GetAllItems(
                 bag => bag.ContainsProperty(SystemApiAssociationAttributeAccessor.AssocSelectedBaseband)))
             {
                 // Gather driver details to verify if the driver is linked to this baseband.

@@ -735,7 +735,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
             }
             catch (Exception e)
             {
-                var exceptionMessage = NationalInstruments.InstrumentFramework.RF.Resources.Strings.LoadTableFromS2PFileWarning + Environment.NewLine + Environment.NewLine + e.Message;
+                var exceptionMessage = RF.Resources.Strings.LoadTableFromS2PFileWarning + Environment.NewLine + Environment.NewLine + e.Message;
                 var warningNotification = NotificationFactory.AnnounceFromWarning(string.Empty, exceptionMessage, _instrumentNotificationCollection, NotificationIdentifier.IlwaveWarning);
                 _instrumentNotificationCollection.Add(warningNotification);
             }

@@ -128,16 +128,16 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         private static readonly IDriverValueConverter<RFInLOExportEnabled, int> _rFInLOExportEnabledConverter =
             DriverValueConverterFactory.Create(new Dictionary<RFInLOExportEnabled, int>
             {
-                { NationalInstruments.InstrumentFramework.RFSigGen.RFInLOExportEnabled.Invalid, -2 },
-                { NationalInstruments.InstrumentFramework.RFSigGen.RFInLOExportEnabled.False, 0 },
-                { NationalInstruments.InstrumentFramework.RFSigGen.RFInLOExportEnabled.True, 1 }
+                { RFInLOExportEnabled.Invalid, -2 },
+                { RFInLOExportEnabled.False, 0 },
+                { RFInLOExportEnabled.True, 1 }
             });
 
         private static readonly IDriverValueConverter<LOPllFractionalModeEnabled, int> _lOPllFractionalModeEnabledConverter =
             DriverValueConverterFactory.Create(new Dictionary<LOPllFractionalModeEnabled, int>
             {
-                { NationalInstruments.InstrumentFramework.RFSigGen.LOPllFractionalModeEnabled.False, 0 },
-                { NationalInstruments.InstrumentFramework.RFSigGen.LOPllFractionalModeEnabled.True, 1 }
+                { LOPllFractionalModeEnabled.False, 0 },
+                { LOPllFractionalModeEnabled.True, 1 }
             });
 
         /// <summary>
@@ -157,8 +157,8 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         private static readonly IDriverValueConverter<LOOutExportConfigureFromRfsa, int> _lOOutExportConfigureFromRfsaConverter =
             DriverValueConverterFactory.Create(new Dictionary<LOOutExportConfigureFromRfsa, int>
             {
-                { NationalInstruments.InstrumentFramework.RFSigGen.LOOutExportConfigureFromRfsa.False, 0 },
-                { NationalInstruments.InstrumentFramework.RFSigGen.LOOutExportConfigureFromRfsa.True, 1 },
+                { LOOutExportConfigureFromRfsa.False, 0 },
+                { LOOutExportConfigureFromRfsa.True, 1 },
             });
 
         /// <summary>
@@ -167,9 +167,9 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         private static readonly IDriverValueConverter<LoopBandwidth, int> _loopBandwidthConverter =
         DriverValueConverterFactory.Create(new Dictionary<LoopBandwidth, int>
         {
-            { NationalInstruments.InstrumentFramework.RFSigGen.LoopBandwidth.Auto, 0 },
-            { NationalInstruments.InstrumentFramework.RFSigGen.LoopBandwidth.Wide, 1 },
-            { NationalInstruments.InstrumentFramework.RFSigGen.LoopBandwidth.Narrow, 2 },
+            { LoopBandwidth.Auto, 0 },
+            { LoopBandwidth.Wide, 1 },
+            { LoopBandwidth.Narrow, 2 },
         });
     }
 }

@@ -62,15 +62,15 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         private static readonly IDriverValueConverter<MarkerEventToggleInitialState, int> _markerEventToggleInitialStateToIntConverter =
             DriverValueConverterFactory.Create(new Dictionary<MarkerEventToggleInitialState, int>
             {
-                { NationalInstruments.InstrumentFramework.RFSigGen.MarkerEventToggleInitialState.Low, 21000 },
-                { NationalInstruments.InstrumentFramework.RFSigGen.MarkerEventToggleInitialState.High , 21001 },
+                { MarkerEventToggleInitialState.Low, 21000 },
+                { MarkerEventToggleInitialState.High , 21001 },
             });
 
         private static readonly IDriverValueConverter<MarkerEventOutputBehavior, int> _markerEventOutputBehaviorToIntConverter =
             DriverValueConverterFactory.Create(new Dictionary<MarkerEventOutputBehavior, int>
             {
-                { NationalInstruments.InstrumentFramework.RFSigGen.MarkerEventOutputBehavior.Pulse, 23000 },
-                { NationalInstruments.InstrumentFramework.RFSigGen.MarkerEventOutputBehavior.Toggle, 23001 },
+                { MarkerEventOutputBehavior.Pulse, 23000 },
+                { MarkerEventOutputBehavior.Toggle, 23001 },
             });
 
         /// <summary>

@@ -223,13 +223,12 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
 		});
 
 		/// <summary>
-		/// The fully qualified name is needed for the same ambiguity with
-		/// PulseModulationActiveLevel.
+		/// The members are qualified for the same ambiguity with PulseModulationActiveLevel.
 		/// </summary>
 		private static readonly IDriverValueConverter<ExportedPulseModulationEventActiveLevel, int> _exportedPulseModulationEventActiveLevelToIntConverter = DriverValueConverterFactory.Create<ExportedPulseModulationEventActiveLevel, int>(new Dictionary<ExportedPulseModulationEventActiveLevel, int>
 		{
-			{ NationalInstruments.InstrumentFramework.RFSigGen.ExportedPulseModulationEventActiveLevel.ActiveHigh, 9000 },
-			{ NationalInstruments.InstrumentFramework.RFSigGen.ExportedPulseModulationEventActiveLevel.ActiveLow, 9001 }
+			{ ExportedPulseModulationEventActiveLevel.ActiveHigh, 9000 },
+			{ ExportedPulseModulationEventActiveLevel.ActiveLow, 9001 }
 		});
 
 		/// <summary>
