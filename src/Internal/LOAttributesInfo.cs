@@ -76,7 +76,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
 
         public IEnumAttributeInfo<LOPllFractionalModeEnabled, int> LOPllFractionalModeEnabledAttributeInfo { get; }
             = new EnumAttributeInfo<LOPllFractionalModeEnabled, int>(LOPllFractionalModeEnabledAttributeID,
-                                                                        _lOPllFractionalModeEnabledConverter);
+                                                                        _loPllFractionalModeEnabledConverter);
 
         public IAttributeInfo LOFrequencyAttributeInfo { get; }
             = new AttributeInfo(LOFrequencyAttributeID);
@@ -92,7 +92,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
 
         public IEnumAttributeInfo<RFInLOExportEnabled, int> RFInLOExportEnabledAttributeInfo { get; }
             = new EnumAttributeInfo<RFInLOExportEnabled, int>(RFInLOExportEnabledAttributeID,
-                                                                _rFInLOExportEnabledConverter);
+                                                                _rfInLOExportEnabledConverter);
 
         /// <summary>
         /// The LO source goes to the driver as a string, not an int, which is why both type
@@ -100,11 +100,11 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         /// </summary>
         public IEnumAttributeInfo<string, string> LOSourceAttributeInfo { get; }
             = new EnumAttributeInfo<string, string>(LOSourceAttributeID,
-                                                    _lOSourceConverter);
+                                                    _loSourceConverter);
 
         public IEnumAttributeInfo<LOOutExportConfigureFromRfsa, int> LOOutExportConfigureFromRfsaAttributeInfo { get; }
             = new EnumAttributeInfo<LOOutExportConfigureFromRfsa, int>(LOOutExportConfigureFromRfsaAttributeID,
-                                                                        _lOOutExportConfigureFromRfsaConverter);
+                                                                        _loOutExportConfigureFromRfsaConverter);
 
         public IEnumAttributeInfo<LoopBandwidth, int> LoopBandwidthAttributeInfo { get; }
             = new EnumAttributeInfo<LoopBandwidth, int>(LoopBandwidthAttributeID,
@@ -125,7 +125,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         /// <summary>
         /// Invalid maps to -2, a value that falls outside the 0 and 1 used for false and true.
         /// </summary>
-        private static readonly IDriverValueConverter<RFInLOExportEnabled, int> _rFInLOExportEnabledConverter =
+        private static readonly IDriverValueConverter<RFInLOExportEnabled, int> _rfInLOExportEnabledConverter =
             DriverValueConverterFactory.Create(new Dictionary<RFInLOExportEnabled, int>
             {
                 { RFInLOExportEnabled.Invalid, -2 },
@@ -133,7 +133,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
                 { RFInLOExportEnabled.True, 1 }
             });
 
-        private static readonly IDriverValueConverter<LOPllFractionalModeEnabled, int> _lOPllFractionalModeEnabledConverter =
+        private static readonly IDriverValueConverter<LOPllFractionalModeEnabled, int> _loPllFractionalModeEnabledConverter =
             DriverValueConverterFactory.Create(new Dictionary<LOPllFractionalModeEnabled, int>
             {
                 { LOPllFractionalModeEnabled.False, 0 },
@@ -144,7 +144,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
         /// Keys are the display strings shown to the user; values come from the driver's LO source
         /// constants, so these keys must match the model's strings exactly.
         /// </summary>
-        private static readonly IDriverValueConverter<string, string> _lOSourceConverter =
+        private static readonly IDriverValueConverter<string, string> _loSourceConverter =
             DriverValueConverterFactory.Create(new Dictionary<string, string>
             {
                 { "Onboard", RfsgLocalOscillatorSource.Onboard },
@@ -154,7 +154,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
                 { "Auto SG SA Shared", RfsgLocalOscillatorSource.AutomaticSGSAShared }
             });
 
-        private static readonly IDriverValueConverter<LOOutExportConfigureFromRfsa, int> _lOOutExportConfigureFromRfsaConverter =
+        private static readonly IDriverValueConverter<LOOutExportConfigureFromRfsa, int> _loOutExportConfigureFromRfsaConverter =
             DriverValueConverterFactory.Create(new Dictionary<LOOutExportConfigureFromRfsa, int>
             {
                 { LOOutExportConfigureFromRfsa.False, 0 },
