@@ -413,6 +413,22 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
     }
 
     /// <summary>
+    /// The new session is released before a failing import goes on, so no handle is left open.
+    /// </summary>
+    private void ImportConfigurationForNewSession(ModularInstruments.NIRfsg.NIRfsg session, string source, bool importConfiguration)
+    {
+      try
+      {
+        ImportConfigurationForSession(session, source, importConfiguration);
+      }
+      catch
+      {
+        DisposeSession(session);
+        throw;
+      }
+    }
+
+    /// <summary>
     /// Unsubscribes and disposes while swallowing every error; Dispose runs even if Abort throws.
     /// </summary>
     private void DisposeSession(ModularInstruments.NIRfsg.NIRfsg session)
@@ -512,16 +528,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
       var session = InitializeSession(deviceName, optionString);
       // Defaults are applied before the import, so imported settings replace them.
       ConfigureAttributesThatOverrideDriverDefault(session);
-      try
-      {
-        ImportConfigurationForSession(session, source, importConfiguration);
-      }
-      catch
-      {
-        // The new session is released before the failure goes on, so no handle is left open.
-        DisposeSession(session);
-        throw;
-      }
+      ImportConfigurationForNewSession(session, source, importConfiguration);
       SessionCollection.AddSession(source, SessionType.Hardware, session);
     }
 
@@ -576,15 +583,7 @@ namespace NationalInstruments.InstrumentFramework.NIRfsg.Internal
       var deviceName = sourceIdInfo.Source.GetDeviceNameFromChannelSource() + Guid.NewGuid();
       var session = InitializeSession(deviceName, optionString);
       ConfigureAttributesThatOverrideDriverDefault(session);
-      try
-      {
-        ImportConfigurationForSession(session, sourceIdInfo.Source, importConfiguration);
-      }
-      catch
-      {
-        DisposeSession(session);
-        throw;
-      }
+      ImportConfigurationForNewSession(session, sourceIdInfo.Source, importConfiguration);
       SessionCollection.AddSession(sourceIdInfo.Source, SessionType.Simulated, session);
     }
 
